@@ -82,6 +82,15 @@ public class GameManager : MonoBehaviour
         return (float)instance.donePatients / instance.totalPatients;
     }
 
+    /// <summary>
+    /// Picks one of the Windows for the player to appear at.
+    /// </summary>
+    static public void RandomPosition(out Vector3 position, out Quaternion rotation){
+        GameObject window = instance.Windows[Random.Range(0, instance.Windows.Length)];
+        position = window.transform.position;
+        rotation = window.transform.rotation;
+    }
+
     public void StartGame() {
         SoundManager.BGM.FadeInto("Music/Idle");
     }

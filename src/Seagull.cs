@@ -132,8 +132,10 @@ public class Seagull : MonoBehaviour
         
         transform.position = randomPosition;
         transform.rotation = randomRotation;
-        // Yaw is offset by -90 degrees from the chosen rotation, and pitch and roll are cleared.
-        transform.localEulerAngles = new Vector3(0, randomRotation.eulerAngles.y - 90, 0);
+        // Yaw is offset by -90 degrees from the chosen rotation, and pitch and roll are cleared;
+        // Update steers from rot, so it starts from that yaw.
+        rot = randomRotation.eulerAngles.y - 90;
+        transform.localEulerAngles = new Vector3(0, rot, 0);
 
         if(gotHit){
             PostProcessor.settings = HitPostProcessSettings;
