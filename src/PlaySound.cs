@@ -6,8 +6,7 @@ public class PlaySound : MonoBehaviour
     public string[] SoundPaths;
 
     /// <summary>
-    /// The index must be within SoundPaths; Announcer and UI channels are never set up in
-    /// SoundManager.Awake.
+    /// The index must be within SoundPaths.
     /// </summary>
     void DoPlaySound(int index){
         switch(SoundChannel){

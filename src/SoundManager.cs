@@ -33,9 +33,11 @@ public class SoundManager : MonoBehaviour
 	{
 		instance = this;
 
-        // Effects get a random pitch of 0.9 to 1.3; UI and Ann stay unassigned.
+        // Effects get a random pitch of 0.9 to 1.3.
         SFX = new RandomPitchSoundChannel(this, SFXMixerGroup, new Vector2(0.9f, 1.3f) );
         BGM = new SoundChannel(this, BGMMixerGroup);
+        UI = new SoundChannel(this, UIMixerGroup);
+        Ann = new SoundChannel(this, AnnMixerGroup);
 	}
 	
 	public AudioSource GetAvailableAudioSource(){
