@@ -35,6 +35,7 @@ public class Enemy : MonoBehaviour
     private void Start() {
         _controller = GetComponent<CharacterController>();
         _navComponent = GetComponent<NavMeshAgent>();
+        _navComponent.speed = speed;
 
         _spawnPosition = transform.position;
         HP = totalHP;
