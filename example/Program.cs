@@ -80,6 +80,25 @@ public static class Program
         return component;
     }
 
+    /// <summary>A ward's area at z with its row of beds along x, 2 apart from x = -21.</summary>
+    public static void Ward(string name, float z, int beds, GameObject guard, RawImage guardVision)
+    {
+        var area = Make(name, 0, 0, z, null, new Vector3(46, 6, 6));
+        area.GetComponent<Collider>().isTrigger = true;
+        var spawner = area.AddComponent<NPCSpawner>();
+        spawner.GuardPrefab = guard;
+        spawner.guardVision = guardVision;
+        for (int i = 0; i < beds; i++)
+        {
+            var bed = Make("Patient" + i, -21 + 2 * i, 0.3f, z, area.transform, new Vector3(1, 0.6f, 1.8f));
+            var patient = bed.AddComponent<Patient>();
+            patient.animator = bed.AddComponent<Animator>();
+            bed.AddComponent<cakeslice.Outline>();
+            patient.KillCam = Hidden("KillCam", bed.transform);
+            patient.BloodSpatter = Hidden("BloodSpatter", bed.transform);
+        }
+    }
+
     static void BuildFirst()
     {
         var ui = new GameObject("GameManager").transform;
@@ -114,20 +133,7 @@ public static class Program
 
         foreach (var (ward, z) in new[] { ("A", 0f), ("B", 20f) })
         {
-            var area = Make("Ward" + ward, 0, 0, z, null, new Vector3(46, 6, 6));
-            area.GetComponent<Collider>().isTrigger = true;
-            var spawner = area.AddComponent<NPCSpawner>();
-            spawner.GuardPrefab = guard;
-            spawner.guardVision = guardVision;
-            for (int i = 0; i < 22; i++)
-            {
-                var bed = Make("Patient" + i, -21 + 2 * i, 0.3f, z, area.transform, new Vector3(1, 0.6f, 1.8f));
-                var patient = bed.AddComponent<Patient>();
-                patient.animator = bed.AddComponent<Animator>();
-                bed.AddComponent<cakeslice.Outline>();
-                patient.KillCam = Hidden("KillCam", bed.transform);
-                patient.BloodSpatter = Hidden("BloodSpatter", bed.transform);
-            }
+            Ward("Ward" + ward, z, 22, guard, guardVision);
             var window = Make("Window" + ward, -25, 1, z);
             window.tag = "Window";
             window.transform.rotation = Quaternion.Euler(new Vector3(0, 180, 0));
