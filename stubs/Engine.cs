@@ -293,8 +293,7 @@ public static class Host
         var method = Find(script.GetType(), name, argc);
         try
         {
-            var type = method?.GetParameters().Select(p => p.ParameterType).FirstOrDefault();
-            return method?.Invoke(script, argc == 0 ? null : new[] { arg is double d ? Convert.ChangeType(d, type) : arg });
+            return method?.Invoke(script, argc == 0 ? null : new[] { arg is double d ? Convert.ChangeType(d, method.GetParameters()[0].ParameterType) : arg });
         }
         catch (TargetInvocationException e) { Report(e.InnerException); }
         return null;
