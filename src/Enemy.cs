@@ -155,6 +155,8 @@ public class Enemy : MonoBehaviour
         // Disabling this component halts Update; Invoke still fires because it does not depend on
         // the enabled flag.
         this.enabled = false;
+        // A dead guard's announced strike is called off, as a roll does.
+        StopCoroutine("WaitForRoll");
 
         // The name must match the method below exactly or revival never happens.
         Invoke("Ressurect", resurrection);
@@ -170,7 +172,7 @@ public class Enemy : MonoBehaviour
         _controller.enabled = true;
 
         // Teleport before setting the destination so the agent does not path back across the map.
-        transform.position = _spawnPosition;
+        _navComponent.Warp(_spawnPosition);
         _navComponent.destination = _spawnPosition;
 
         this.enabled = true;

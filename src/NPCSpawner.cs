@@ -70,7 +70,8 @@ public class NPCSpawner : MonoBehaviour
             audio.volume = 0.5f;
         }
 
-        // Outlines show for any collider entering, not only the player.
+        // Outlines show while the player is in the area.
+        if (other.gameObject.tag == "Player")
         foreach(KeyValuePair<Patient, bool> kv in patientStatus){
             kv.Key.Outline.enabled = true;
         }
@@ -85,6 +86,7 @@ public class NPCSpawner : MonoBehaviour
             CurrentGuard.SetActive(false);
         }
 
+        if (other.gameObject.tag == "Player")
         foreach(KeyValuePair<Patient, bool> kv in patientStatus){
             kv.Key.Outline.enabled = false;
         }

@@ -21,12 +21,12 @@ public class Notifications : MonoBehaviour
 			instance.notificationText = instance.GetComponent<Text>();
 		
 		//Reset timer and say text
-		instance.StopAllCoroutines();
+		instance.StopCoroutine("HideInSeconds");
 		instance.notificationText.text = text;
 
 		instance.notificationText.gameObject.SetActive(true);
 		// Each call restarts a fresh 2 s display.
-		instance.StartCoroutine(instance.HideInSeconds(2.0f));
+		instance.StartCoroutine("HideInSeconds", 2.0f);
 	}
 
 	public static void Show2(string text){
@@ -34,10 +34,10 @@ public class Notifications : MonoBehaviour
 			instance.notificationText2 = instance.GetComponent<Text>();
 		
 		//Reset timer and say text
-		instance.StopAllCoroutines();
+		instance.StopCoroutine("HideInSeconds2");
 		instance.notificationText2.text = text;
 		instance.notificationText2.gameObject.SetActive(true);
-		instance.StartCoroutine(instance.HideInSeconds2(2.0f));
+		instance.StartCoroutine("HideInSeconds2", 2.0f);
 	}
 
 	private IEnumerator HideInSeconds(float timeout){

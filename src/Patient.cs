@@ -17,6 +17,7 @@ public class Patient : MonoBehaviour
     GameObject killCamImage;
     NPCSpawner spawner;
     bool isInfected;
+    static Patient lastKillCam;
 
     private void Start() {
         Outline = GetComponent<cakeslice.Outline>();
@@ -52,10 +53,11 @@ public class Patient : MonoBehaviour
     IEnumerator ShowKillCam() {
         KillCam.SetActive(true);
         killCamImage.GetComponent<RawImage>().enabled = true;
-        // Overlapping infections share the same camera, so an earlier timer can hide a newer view.
+        lastKillCam = this;
         yield return new WaitForSeconds(5.0f);
         KillCam.SetActive(false);
-        killCamImage.GetComponent<RawImage>().enabled = false;
+        // Overlapping infections share the same image, so only the newest view's timer hides it.
+        if(lastKillCam == this) killCamImage.GetComponent<RawImage>().enabled = false;
     }
 
     public void SetIsntInfected(){

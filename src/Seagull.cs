@@ -59,7 +59,10 @@ public class Seagull : MonoBehaviour
                     lastPatient.StartCoroutine("SetIsInfected");
                     StartCoroutine("SpawnPoop");
                 }
-            } else if(lastPatient) lastPatient.Outline.color = lastPatient.DefaultColor;
+            } else if(lastPatient) {
+                lastPatient.Outline.color = lastPatient.DefaultColor;
+                lastPatient = null;
+            }
 
             if(Physics.Raycast(transform.position, transform.up * - 1, out hit, 100f, movableMask)){
                 // Height eases toward 1.1 units above the ground hit on the Movable layer.
@@ -139,11 +142,12 @@ public class Seagull : MonoBehaviour
 
         if(gotHit){
             PostProcessor.settings = HitPostProcessSettings;
-            StartCoroutine(ResetPostProcess()); 
+            StopCoroutine("ResetPostProcess");
+            StartCoroutine("ResetPostProcess"); 
         }
     }
     IEnumerator ResetPostProcess() {
-        // The hit effect lasts 4 seconds; a second hit restarts it alongside the old timer.
+        // The hit effect lasts 4 seconds; a second hit restarts the timer.
         yield return new WaitForSeconds(4);
         PostProcessor.settings = NormalPostProcessSettings;
     }

@@ -43,8 +43,9 @@ public class SoundChannel
 			source = parent.GetAvailableAudioSource ();
 		}
 
-        // Pooled sources may carry a pitch from earlier use.
+        // Pooled sources may carry a pitch or a faded-out volume from earlier use.
         source.pitch = 1; //Reset
+        source.volume = 1;
         source.loop = isLooping;
 		
 		source.outputAudioMixerGroup = mixerGroup;
@@ -93,6 +94,12 @@ public class SoundChannel
 
 			// This stops every coroutine on the manager, not just this channel's fade.
 			parent.StopAllCoroutines();
+		}
+
+		// With nothing playing there is nothing to fade out, so the new track just plays.
+		if(!lastRequestedSource || !lastRequestedSource.isPlaying){
+			Play(audioClipPath, position, isLooping);
+			return;
 		}
 
 		isCurrentlyFading = true;

@@ -151,7 +151,8 @@ public class MonoBehaviour : Behaviour
     internal bool awoken, started;
 
     public void StartCoroutine(IEnumerator routine) => Host.StartCoroutine(this, routine, null);
-    public void StartCoroutine(string methodName) => Host.StartCoroutine(this, Host.Call(this, methodName) as IEnumerator, methodName);
+    public void StartCoroutine(string methodName, object value = null) =>
+        Host.StartCoroutine(this, Host.Call(this, methodName, value, value == null ? 0 : 1) as IEnumerator, methodName);
     public void StopCoroutine(string methodName) => Host.coroutines.RemoveAll(c => c.owner == this && c.name == methodName);
     public void StopAllCoroutines() => Host.coroutines.RemoveAll(c => c.owner == this && c.routine != null);
     public void Invoke(string methodName, float time) =>

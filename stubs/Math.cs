@@ -32,16 +32,7 @@ public struct Vector3
     public static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
     public static Vector3 Cross(Vector3 a, Vector3 b) => new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
 
-    /// <summary>Turns the direction spherically and the length linearly, as Unity does.</summary>
-    public static Vector3 Slerp(Vector3 a, Vector3 b, float t)
-    {
-        t = Mathf.Clamp(t, 0, 1);
-        float la = a.magnitude, lb = b.magnitude, cos = Dot(a, b) / (la * lb);
-        if (!(cos < 0.9999f)) return a + (b - a) * t;
-        Vector3 from = a * (1 / la), side = b * (1 / lb) - from * cos;
-        float angle = MathF.Acos(cos) * t;
-        return (from * MathF.Cos(angle) + side * (MathF.Sin(angle) / side.magnitude)) * (la + (lb - la) * t);
-    }
+    public static Vector3 Lerp(Vector3 a, Vector3 b, float t) => a + (b - a) * Mathf.Clamp(t, 0, 1);
 
     public override string ToString() => $"({x:0.00}, {y:0.00}, {z:0.00})";
 }

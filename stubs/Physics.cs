@@ -121,6 +121,13 @@ namespace UnityEngine.AI
             set { target = value; hasPath = true; }
         }
 
+        public bool Warp(Vector3 position)
+        {
+            transform.position = position;
+            hasPath = false;
+            return true;
+        }
+
         public bool SetDestination(Vector3 target)
         {
             destination = target;

@@ -70,6 +70,9 @@ public class GameTests
         Assert.Contains("play Music/Idle on BGM pitch 1.00 loop", run);
         Assert.Contains("stop Music/Menu", run);
         Assert.Equal(Mathf.Round(Time.time - Time.deltaTime).ToString(), Get<Text>("GameManager/Timer").text);
+        SceneManager.LoadScene("First");
+        Run("181", "send GameManager StartGame");
+        Assert.Equal(1, SoundManager.instance.GetComponents<AudioSource>().Single(s => s.isPlaying).volume);
     }
 
     [Fact]
@@ -80,9 +83,12 @@ public class GameTests
         Assert.Equal(90, Bird.eulerAngles.y, 1);
         Assert.Equal(-21.5, Bird.position.x, 2);
         Assert.InRange(Bird.position.y, 1.05f, 1.1f);
+        var camera = GameObject.Find("CameraRig/Camera").transform;
+        camera.parent.position = new Vector3(25, 8.5f, Bird.position.z);
+        Host.Frame();
+        Assert.Equal(8.5, camera.parent.position.y, 1);
         Run("0.5 Horizontal=1", "1 Vertical=-1");
         Assert.Equal(180, Bird.eulerAngles.y, 1);
-        var camera = GameObject.Find("CameraRig/Camera").transform;
         Assert.Equal(45, camera.localEulerAngles.x, 1);
         Run("2 Vertical=1");
         Assert.Equal(0, camera.localEulerAngles.x, 1);
@@ -224,11 +230,13 @@ public class GameTests
     public void HitGuardDiesUnderOneHPAndRevivesAtItsSpawn()
     {
         var enemy = Guard().GetComponent<Enemy>();
+        Until("Barrel Roll!");
         Run("send Guard(Clone) GetHit 0.5");
         Assert.Equal(1, enemy.HP);
         Assert.Contains("Model Renderer disabled", Run("send Guard(Clone) GetHit 1"));
         Assert.False(enemy.enabled);
         float died = Time.time;
+        Assert.DoesNotContain("Too Slow", Run("3"));
         while (!enemy.enabled) Host.Frame();
         Assert.Equal(5, Time.time - died, 1);
         Assert.Equal(1, enemy.HP);
@@ -322,6 +330,7 @@ public class GameTests
         Run("2");
         Assert.False(idle.isPlaying);
         Assert.Equal(1, attack.volume);
+        Assert.Equal(1, SoundManager.UI.Play("Announcer/Win").volume);
         SoundManager.BGM.StopAll();
         Assert.False(attack.isPlaying);
     }

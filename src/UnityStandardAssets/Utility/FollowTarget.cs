@@ -11,7 +11,7 @@ namespace UnityStandardAssets.Utility
         private void LateUpdate()
         {
             // Move towards target, with custom offset
-            transform.position = Vector3.Slerp(transform.position, target.TransformPoint(offset), Time.deltaTime * 3f);
+            transform.position = Vector3.Lerp(transform.position, target.TransformPoint(offset), Time.deltaTime * 3f);
             transform.rotation = Quaternion.Slerp(transform.rotation, target.rotation, Time.deltaTime * 3f);
         }
     }
