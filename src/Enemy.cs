@@ -105,8 +105,7 @@ public class Enemy : MonoBehaviour
     private void CheckRoam(){
         //Check if navigation agent is done roaming
         if (!_navComponent.pathPending) {
-            var remainingDistance = _navComponent.remainingDistance;
-            if (remainingDistance != Mathf.Infinity) {
+            if (_navComponent.remainingDistance != Mathf.Infinity) {
                 if (_navComponent.pathStatus == NavMeshPathStatus.PathComplete && _navComponent.remainingDistance <= _navComponent.stoppingDistance) {
                     // Arrival counts once the agent has no path or has fully stopped, then a new
                     // roam point is picked.

@@ -130,7 +130,6 @@ public class Seagull : MonoBehaviour
 
         Vector3 randomPosition;
         Quaternion randomRotation;
-        // RandomPosition must exist on GameManager.
         GameManager.RandomPosition(out randomPosition, out randomRotation);
         
         transform.position = randomPosition;
