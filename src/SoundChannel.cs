@@ -60,13 +60,12 @@ public class SoundChannel
 	public IEnumerator Fade(float delay){
         // The step is computed once from the first frame's deltaTime, so the fade speed depends on
         // that frame.
-        float lerp = Mathf.Lerp(0.0f, 1.0f, delay * Time.deltaTime);
+        float step = Mathf.Lerp(0.0f, 1.0f, delay * Time.deltaTime);
 		while(fadeOutSource.volume > 0){
-			lastRequestedSource.volume += lerp;
-			fadeOutSource.volume -= lerp;
+			lastRequestedSource.volume += step;
+			fadeOutSource.volume -= step;
 
-			// Exact 0 check; a step that overshoots leaves volume clamped at 0 but skips the Stop
-			// and flag reset.
+			// Volume is clamped, so a step that overshoots still lands on exactly 0.
 			if(fadeOutSource.volume == 0){
 				isCurrentlyFading = false;
 				fadeOutSource.Stop();
